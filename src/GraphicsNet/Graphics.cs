@@ -1,0 +1,43 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Net.Sockets;
+using VecNet;
+
+namespace GraphicsNet
+{
+    /// <summary>
+    /// Draws shapes on the viewer: each call sends one line and reads no reply. A shape keeps
+    /// its id, so setting the same id again moves it.
+    /// </summary>
+    public class Graphics
+    {
+        private StreamWriter m_writer;
+
+        public void Connect(String host, int port)
+        {
+            m_writer = new StreamWriter(new TcpClient(host, port).GetStream()) { AutoFlush = true };
+        }
+
+        private void Send(params object[] fields)
+        {
+            String[] texts = Array.ConvertAll(fields, field => Convert.ToString(field, CultureInfo.InvariantCulture));
+            m_writer.Write(String.Join("\t", texts) + "\n");
+        }
+
+        public void SetToRectangle(int id, Vec position, double width, double length, double orientation, double lineWidth, int red, int green, int blue)
+        {
+            Send("SetToRectangle", id, position.x, position.y, width, length, orientation, lineWidth, red, green, blue);
+        }
+
+        public void SetToCircle(int id, Vec position, double radius, double lineWidth, int red, int green, int blue)
+        {
+            Send("SetToCircle", id, position.x, position.y, radius, lineWidth, red, green, blue);
+        }
+
+        public void Remove(int id)
+        {
+            Send("Remove", id);
+        }
+    }
+}
