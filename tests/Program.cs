@@ -6,29 +6,21 @@ using System.Linq;
 using System.Threading;
 using Xunit;
 
-// The programs listen and connect on fixed ports, so the tests run one at a time.
+// The programs use fixed ports, so the tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {
-    /// <summary>
-    /// One of the built programs, started as `dotnet name.dll args` beside the tests, with the
-    /// lines it prints collected. Disposing it ends it.
-    /// </summary>
     class Program : IDisposable
     {
-        public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
         private readonly Process m_process;
         private readonly List<String> m_lines = new List<String>();
 
         public Program(String name, params String[] args)
         {
-            ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
-            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, name + ".dll"));
-            foreach (String arg in args)
-                start.ArgumentList.Add(arg);
-            m_process = new Process { StartInfo = start };
-            m_process.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (m_lines) m_lines.Add(e.Data); };
+            String program = Path.Combine(AppContext.BaseDirectory, name + ".dll");
+            m_process = new Process { StartInfo = new ProcessStartInfo("dotnet", args.Prepend(program)) { RedirectStandardOutput = true } };
+            m_process.OutputDataReceived += (sender, e) => { lock (m_lines) if (e.Data != null) m_lines.Add(e.Data); };
             m_process.Start();
             m_process.BeginOutputReadLine();
         }
@@ -38,39 +30,28 @@ namespace Tests
             get { lock (m_lines) return m_lines.ToList(); }
         }
 
-        public bool HasExited
-        {
-            get { return m_process.HasExited; }
-        }
-
-        /// <summary>
-        /// Waits until the printed lines satisfy the condition, failing after the timeout.
-        /// </summary>
         public List<String> WaitFor(Func<List<String>, bool> condition)
         {
-            Stopwatch clock = Stopwatch.StartNew();
-            while (!condition(Lines))
+            for (int waited = 0; !condition(Lines); waited += 100)
             {
-                Assert.True(clock.Elapsed < Timeout, "Timed out; printed:\n" + String.Join("\n", Lines));
+                Assert.True(waited < 60000, "Timed out; printed:\n" + String.Join("\n", Lines));
                 Thread.Sleep(100);
             }
             return Lines;
         }
 
-        /// <summary>
-        /// Waits for the program to end by itself and returns all it printed.
-        /// </summary>
-        public List<String> Output()
+        public String Output()
         {
-            Assert.True(m_process.WaitForExit(Timeout), "Did not end; printed:\n" + String.Join("\n", Lines));
+            WaitFor(lines => m_process.HasExited);
             m_process.WaitForExit();
-            return Lines;
+            return String.Join("\n", Lines);
         }
 
         public void Dispose()
         {
             if (!m_process.HasExited)
                 m_process.Kill(true);
+            m_process.WaitForExit();
             m_process.Dispose();
         }
     }

@@ -12,10 +12,6 @@ namespace ControllerNet
         public Vec m_Position;
     }
 
-    /// <summary>
-    /// One robot's connection to the simulation server. Each call is one request and one reply
-    /// line; an ERR reply or a closed connection throws an Exception with the message.
-    /// </summary>
     public class Controller
     {
         private StreamReader m_reader;
@@ -28,13 +24,9 @@ namespace ControllerNet
             m_writer = new StreamWriter(stream) { AutoFlush = true };
         }
 
-        /// <summary>
-        /// Sends the method's name and arguments, and returns the fields of the OK reply.
-        /// </summary>
         private String[] Call(params object[] request)
         {
-            String[] texts = Array.ConvertAll(request, field => Convert.ToString(field, CultureInfo.InvariantCulture));
-            m_writer.Write(String.Join("\t", texts) + "\n");
+            m_writer.Write(String.Join("\t", Array.ConvertAll(request, field => Convert.ToString(field, CultureInfo.InvariantCulture))) + "\n");
             String reply = m_reader.ReadLine();
             if (reply == null)
                 throw new Exception("The simulation server closed the connection");

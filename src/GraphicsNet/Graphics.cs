@@ -6,10 +6,6 @@ using VecNet;
 
 namespace GraphicsNet
 {
-    /// <summary>
-    /// Draws shapes on the viewer: each call sends one line and reads no reply. A shape keeps
-    /// its id, so setting the same id again moves it.
-    /// </summary>
     public class Graphics
     {
         private StreamWriter m_writer;
@@ -21,8 +17,7 @@ namespace GraphicsNet
 
         private void Send(params object[] fields)
         {
-            String[] texts = Array.ConvertAll(fields, field => Convert.ToString(field, CultureInfo.InvariantCulture));
-            m_writer.Write(String.Join("\t", texts) + "\n");
+            m_writer.Write(String.Join("\t", Array.ConvertAll(fields, field => Convert.ToString(field, CultureInfo.InvariantCulture))) + "\n");
         }
 
         public void SetToRectangle(int id, Vec position, double width, double length, double orientation, double lineWidth, int red, int green, int blue)

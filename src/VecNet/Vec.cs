@@ -2,9 +2,6 @@ using System;
 
 namespace VecNet
 {
-    /// <summary>
-    /// A 2D vector in metres, or a direction.
-    /// </summary>
     public class Vec
     {
         public double x;
@@ -26,9 +23,6 @@ namespace VecNet
             return Math.Sqrt(x * x + y * y);
         }
 
-        /// <summary>
-        /// The direction in radians, in (-pi, pi], measured from the x axis towards y.
-        /// </summary>
         public double GetAngle()
         {
             return Math.Atan2(y, x);
