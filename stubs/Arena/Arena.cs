@@ -113,8 +113,9 @@ class Arena
 
     static private void Step()
     {
-        double seconds = (DateTime.Now - m_last_step).TotalSeconds;
-        m_last_step = DateTime.Now;
+        DateTime now = DateTime.Now;
+        double seconds = (now - m_last_step).TotalSeconds;
+        m_last_step = now;
         foreach (Robot robot in m_robots.Where(Living))
         {
             double turn = Math.IEEERemainder(robot.m_desired_orientation - robot.m_orientation, 2 * Math.PI);
