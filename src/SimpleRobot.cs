@@ -171,10 +171,10 @@ namespace SimpleRobotNet
                     // ends the program.
                     if (controller.GetHealth() <= 0)
                     {
-                        int ekilled_by_id = 0;
-                        String eowner = null, ename = null;
-                        controller.GetKiller(ref ekilled_by_id, ref eowner, ref ename);
-                        controller.Taunt("I don't like you "+eowner+" / "+ename+" !!");
+                        int killed_by_id = 0;
+                        String owner = null, name = null;
+                        controller.GetKiller(ref killed_by_id, ref owner, ref name);
+                        controller.Taunt("I don't like you "+owner+" / "+name+" !!");
                     }
                     else
                         throw e;
